@@ -10,9 +10,9 @@ namespace PSP_RSS
     public class Myfunc
     {
         /// <summary>
-        /// Returns the text after the last backslash, or the whole string if it has none. Each pass
-        /// moves past one more backslash, and IndexOf returning -1 ends the loop. Example:
-        /// "C:\Music\a.mp3" gives "a.mp3".
+        /// Returns the text after the last directory separator ('\' on Windows, '/' under Mono), or
+        /// the whole string if it has none. Each pass moves past one more separator, and IndexOf
+        /// returning -1 ends the loop. Example: "C:\Music\a.mp3" gives "a.mp3" on Windows.
         /// </summary>
         public static string fileName(string file)
         {
@@ -20,11 +20,11 @@ namespace PSP_RSS
             int current = 0;
             for (int i = 0; i < file.Length; i++)
             {
-                if (file.IndexOf('\\', current) < current)
+                if (file.IndexOf(Path.DirectorySeparatorChar, current) < current)
                 {
                     break;
                 }
-                current = file.IndexOf('\\', current) + 1;
+                current = file.IndexOf(Path.DirectorySeparatorChar, current) + 1;
             }
             return file.Substring(current);
         }

@@ -6,15 +6,16 @@ namespace PSP_RSS
     public struct ShellID3TagReader
     {
         /// <summary>
-        /// FileFullPath must contain a backslash, or the Directory Substring throws. When ParseName
-        /// finds no item, the returned MP3File has only null fields.
+        /// FileFullPath must contain a directory separator ('\' on Windows, '/' under Mono), or the
+        /// Directory Substring throws. When ParseName finds no item, the returned MP3File has only
+        /// null fields.
         /// </summary>
         public static MP3File ReadID3Tags(string FileFullPath)
         {
             
             MP3File t = new MP3File();
-            string FileName = FileFullPath.Substring(FileFullPath.LastIndexOf(@"\") + 1);
-            string Directory = FileFullPath.Substring(0, FileFullPath.LastIndexOf(@"\"));
+            string FileName = FileFullPath.Substring(FileFullPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
+            string Directory = FileFullPath.Substring(0, FileFullPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
             Shell32.ShellClass sh = new ShellClass();
             Shell32.Folder f = sh.NameSpace(Directory);
             Shell32.FolderItem fi = f.ParseName(FileName);

@@ -71,7 +71,7 @@ namespace PSP_RSS
             for (int j = 0; j < files.Length; j++)
             {
                 string file = (string)files[j];
-                if (file == fullpath)
+                if (file == fullpath || file == addpath)
                 {
                     //we really don't need to add the same file twice
                     return;
@@ -153,6 +153,23 @@ namespace PSP_RSS
                 }
             }
             return "ERROR";
+        }
+
+        /// <summary>
+        /// Returns the fileList entry of a file, with its " (n)" if it has one, or null when the
+        /// file is not listed. The ending is matched in any case, as addFile lowercases it.
+        /// </summary>
+        public static string getStoredpath(Form1 f1, string fullpath)
+        {
+            foreach (string file in f1.fileList)
+            {
+                string path = file.EndsWith(")") ? file.Substring(0, file.LastIndexOf(" (")) : file;
+                if (path.ToLower() == fullpath.ToLower())
+                {
+                    return file;
+                }
+            }
+            return null;
         }
 
         public static string getUrlPath(string name, string ip, int type,Form1 f1)
@@ -330,6 +347,29 @@ namespace PSP_RSS
             }
         }
 
+        public static void addFolder(Form1 f1, string folder)
+        {
+            //Lists the folder, watches it and adds its files
+            // Only the top level of the folder is read. addFile then skips
+            // unknown extensions and paths that are already listed.
+            string[] files = Directory.GetFiles(folder);
+            f1.folders.Items.Add(folder);
+            FileSystemWatcher fsw = new FileSystemWatcher();
+            fsw.Path = folder;
+            fsw.Filter = "*.*";
+            fsw.NotifyFilter = NotifyFilters.FileName | NotifyFilters.DirectoryName | NotifyFilters.LastWrite | NotifyFilters.LastAccess;
+            fsw.Created += new FileSystemEventHandler(f1.fileCreated);
+            fsw.Deleted += new FileSystemEventHandler(f1.fileDeleted);
+            fsw.Renamed += new RenamedEventHandler(f1.fileRenamed);
+            fsw.EnableRaisingEvents = true;
+            f1.folderWatchList.Add(fsw);
+
+            foreach (string file in files)
+            {
+                Myfunc.addFile(f1, file);
+            }
+        }
+
         /// <summary>
         /// Sections are found by header in any order. Since save writes Folders before Ignorefiles,
         /// removed files are loaded from their folders first and then taken out again.
@@ -351,38 +391,20 @@ namespace PSP_RSS
                         {
                             if (Directory.Exists(current))
                             {
-                                string folder = current;
-                                // Only the top level of the folder is read. addFile then skips
-                                // unknown extensions and paths that are already listed.
-                                string[] files = Directory.GetFiles(folder);
-                                f1.folders.Items.Add(folder);
-                                FileSystemWatcher fsw = new FileSystemWatcher();
-                                fsw.Path = folder;
-                                fsw.Filter = "*.*";
-                                fsw.NotifyFilter = NotifyFilters.FileName | NotifyFilters.DirectoryName | NotifyFilters.LastWrite | NotifyFilters.LastAccess;
-                                fsw.Created += new FileSystemEventHandler(f1.fileCreated);
-                                fsw.Deleted += new FileSystemEventHandler(f1.fileDeleted);
-                                fsw.Renamed += new RenamedEventHandler(f1.fileRenamed);
-                                fsw.EnableRaisingEvents = true;
-                                f1.folderWatchList.Add(fsw);
-
-                                foreach (string file in files)
-                                {
-                                    Myfunc.addFile(f1, file);
-                                }
-
+                                addFolder(f1, current);
                             }
                         }
 
                     }
                     else if (current == "Addfiles")
                     {
-                        //Adds any stored files unless they are already added.
+                        //Adds any stored files unless they are already listed, and keeps them as added files.
                         while ((current = sr.ReadLine()) != "")
                         {
                             if (File.Exists(current))
                             {
                                 Myfunc.addFile(f1, current);
+                                f1.addedfileList.Add(current);
                             }
                         }
                     }

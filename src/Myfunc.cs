@@ -245,7 +245,7 @@ namespace PSP_RSS
                 {
                     chkLast = name.Length + 1;
                 }
-                urlpath = "http://" + ip + "/" + musicPhoto + "/" + like + "/" + name.Substring(name.Length - 3) + "/" + fileName(name.Substring(0, chkLast - 1)).Replace(name.Substring(name.Length-3), "XML");
+                urlpath = "http://" + ip + "/" + musicPhoto + "/" + like + "/" + name.Substring(chkLast - 4, 3) + "/" + fileName(name.Substring(0, chkLast - 1)).Replace(name.Substring(chkLast - 4, 3), "XML");
             }
             else if (musicPhoto == "WMA")
             {
@@ -259,7 +259,7 @@ namespace PSP_RSS
             }
             // Only spaces and ampersands are rewritten, and every other character goes into the
             // address unchanged.
-            return urlpath.Replace(" ", "%20").Replace("&","%38");
+            return urlpath.Replace(" ", "%20").Replace("&","%26");
         }
         /// <summary>
         /// A name not in fileList yields "ROR", the end of "ERROR".
@@ -649,7 +649,14 @@ namespace PSP_RSS
 
         public static void deleteTempfile(Form1 f1)
         {
-            return;
+            //Deletes the converted WMA files when clearWMA is set
+            if (f1.clearWMA && Directory.Exists(Server.wmaFolder))
+            {
+                foreach (string file in Directory.GetFiles(Server.wmaFolder))
+                {
+                    File.Delete(file);
+                }
+            }
         }
     }
 }

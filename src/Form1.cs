@@ -70,16 +70,17 @@ namespace PSP_RSS
             string ip = Dns.GetHostName();
             foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
             {
-                foreach (UnicastIPAddressInformation address in ni.GetIPProperties().UnicastAddresses)
+                foreach (UnicastIPAddressInformation unicast in ni.GetIPProperties().UnicastAddresses)
                 {
-                    if (address.Address.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(address.Address))
+                    if (unicast.Address.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(unicast.Address))
                     {
-                        ip = address.Address.ToString();
+                        ip = unicast.Address.ToString();
                     }
                 }
             }
-            addressLabel.Text = "Open on the PSP: http://" + ip + ":" + port + "/";
-            return "http://" + ip + ":" + port + "/";
+            string address = "http://" + ip + ":" + port + "/";
+            addressLabel.Text = "Open on the PSP: " + address;
+            return address;
         }
 
         public void addAddedFile(string file)

@@ -54,8 +54,8 @@ namespace PSP_RSS.Tests
             f1.addAddedFile(tagged);
             f1.addAddedFile(LibraryTests.makeFile(dir, "plain.mp3"));
 
-            Assert.Equal("Music", feedItems(host + "/XML/1/MUSIC", "title")[0].Value);
             XElement[] items = feedItems(host + "/XML/1/MUSIC", "item");
+            Assert.Equal("Music", items[0].Parent.Element("title").Value);
             Assert.Equal(new[] { "Tune", "plain.mp3" }, items.Select(item => item.Element("title").Value));
             Assert.Equal("Band - Record", items[0].Element("description").Value);
             string url = items[0].Element("enclosure").Attribute("url").Value;

@@ -13,10 +13,12 @@ namespace PSP_RSS
         /// </summary>
         public static bool convertWMA_MP3(string wma_path, string mp3_path)
         {
+            WmaStream wma = null;
+            Mp3Writer mp3 = null;
             try
             {
-                WmaStream wma = new WmaStream(wma_path);
-                Mp3Writer mp3 = new Mp3Writer(new FileStream(mp3_path, FileMode.Create), wma.Format);
+                wma = new WmaStream(wma_path);
+                mp3 = new Mp3Writer(new FileStream(mp3_path, FileMode.Create), wma.Format);
                 byte[] buffer = new byte[wma.SampleSize * 2];
 
                 int size;
@@ -29,7 +31,25 @@ namespace PSP_RSS
             }
             catch (Exception)
             {
+                //the writer is closed so that its file is not left open
+                if (mp3 != null)
+                {
+                    try
+                    {
+                        mp3.Close();
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
                 return false;
+            }
+            finally
+            {
+                if (wma != null)
+                {
+                    wma.Close();
+                }
             }
         }
     }

@@ -66,6 +66,13 @@ namespace Yeti.WMFSdk
             }
             return size;
         }
+
+        // Closes the PCM; ffmpeg, if it is still decoding, stops at the closed pipe
+        public void Close()
+        {
+            pcm.Close();
+            ffmpeg.WaitForExit();
+        }
     }
 }
 

@@ -25,8 +25,17 @@ namespace PSP_RSS.Tests
             return dir;
         }
 
+        // Whether a process holds the file open
+        static bool isOpen(string path)
+        {
+            Process find = Process.Start(new ProcessStartInfo("sh", "-c \"find /proc/[0-9]*/fd -lname '" + path + "' 2>/dev/null\"") { UseShellExecute = false, RedirectStandardOutput = true });
+            string open = find.StandardOutput.ReadToEnd();
+            find.WaitForExit();
+            return open != "";
+        }
+
         [Fact]
-        public void convertWMA_MP3MakesAnMp3AndFailsOnAMissingFile()
+        public void convertWMA_MP3MakesAnMp3AndFailsLeavingNoFileOpen()
         {
             string dir = tempFolder();
             string wma = makeAudio(Path.Combine(dir, "song.wma"));
@@ -39,6 +48,9 @@ namespace PSP_RSS.Tests
             Assert.Equal(0xE0, bytes[1] & 0xE0);
 
             Assert.False(AudioConvert.convertWMA_MP3(Path.Combine(dir, "missing.wma"), Path.Combine(dir, "x.mp3")));
+            Assert.False(AudioConvert.convertWMA_MP3(wma, Path.Combine(dir, "missing", "x.mp3")));
+            System.Threading.Thread.Sleep(1000);//time for a decoder left running to open the song
+            Assert.False(isOpen(wma));
         }
 
         [Fact]

@@ -119,9 +119,10 @@ namespace PSP_RSS
      }
 
         /// <summary>
-        /// Matching is by ending only, so the first entry in fileList order wins. A trailing " (n)"
-        /// is cut at the last "(" together with the space before it. Example: "a.mp3 (2)" finds
-        /// "C:\x\a.mp3 (2)" and returns "C:\x\a.mp3". Returns "ERROR" when nothing matches.
+        /// The entry whose file name is shortName is matched, so "ba.mp3" is no match for "a.mp3".
+        /// A trailing " (n)" is cut at the last "(" together with the space before it. Example:
+        /// "a.mp3 (2)" finds "C:\x\a.mp3 (2)" and returns "C:\x\a.mp3". Returns "ERROR" when
+        /// nothing matches.
         /// </summary>
         public static string getFullpath(Form1 sender, string shortName)
         {
@@ -131,7 +132,7 @@ namespace PSP_RSS
             foreach (object _file in files)
             {
                 checkfile = (string)_file;
-                if (checkfile.EndsWith(shortName))
+                if (fileName(checkfile) == shortName)
                 {
                     if (checkfile.EndsWith(")"))
                     {

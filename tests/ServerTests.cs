@@ -62,6 +62,9 @@ namespace PSP_RSS.Tests
             Assert.Equal(host + "/MUSIC/1/a%26b.mp3", url);
             Assert.Equal("audio/mpeg", items[0].Element("enclosure").Attribute("type").Value);
             Assert.Equal(File.ReadAllBytes(tagged), get(url));
+            // a name that ends another listed name is served as itself
+            f1.addAddedFile(LibraryTests.makeFile(dir, "lain.mp3"));
+            Assert.Equal("lain.mp3", new WebClient().DownloadString(host + "/MUSIC/1/lain.mp3"));
         }
 
         [Fact]

@@ -71,7 +71,7 @@ namespace PSP_RSS
             for (int j = 0; j < files.Length; j++)
             {
                 string file = (string)files[j];
-                if (file == fullpath || file == addpath)
+                if (file == fullpath || (file.EndsWith(")") && file.Substring(0, file.LastIndexOf(" (")) == fullpath))
                 {
                     //we really don't need to add the same file twice
                     return;
@@ -511,9 +511,10 @@ namespace PSP_RSS
         public static string[] getPlayListItems(string filepath)
         {//Gets all the items in a playlist file
             string[] ret = { "ERROR" };
+            FileStream fs = null;
             try
             {//Also assumes formatting
-                FileStream fs = File.OpenRead(filepath);
+                fs = File.OpenRead(filepath);
                 StreamReader sr = new StreamReader(fs);
 
                 if (filepath.ToUpper().EndsWith("M3U"))
@@ -613,7 +614,11 @@ namespace PSP_RSS
             }
             catch
             {
-                //nothing needs to be done here
+                //what was read is returned, and the file is closed
+                if (fs != null)
+                {
+                    fs.Close();
+                }
             }
 
             return ret;

@@ -7,8 +7,8 @@ namespace PSP_RSS
     {
         /// <summary>
         /// FileFullPath must contain a directory separator ('\' on Windows, '/' under Mono), or the
-        /// Directory Substring throws. When ParseName finds no item, the returned MP3File has only
-        /// null fields.
+        /// Directory Substring throws. When NameSpace finds no folder or ParseName no item, the
+        /// returned MP3File has only null fields.
         /// </summary>
         public static MP3File ReadID3Tags(string FileFullPath)
         {
@@ -18,7 +18,7 @@ namespace PSP_RSS
             string Directory = FileFullPath.Substring(0, FileFullPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
             Shell32.ShellClass sh = new ShellClass();
             Shell32.Folder f = sh.NameSpace(Directory);
-            Shell32.FolderItem fi = f.ParseName(FileName);
+            Shell32.FolderItem fi = f == null ? null : f.ParseName(FileName);
             if (fi != null)
             {
                 t.FileName = FileName;

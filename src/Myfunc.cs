@@ -71,7 +71,7 @@ namespace PSP_RSS
             for (int j = 0; j < files.Length; j++)
             {
                 string file = (string)files[j];
-                if (file == fullpath || (file.EndsWith(")") && file.Substring(0, file.LastIndexOf(" (")) == fullpath))
+                if (unnumberedPath(file) == fullpath)
                 {
                     //we really don't need to add the same file twice
                     return;
@@ -164,13 +164,18 @@ namespace PSP_RSS
         {
             foreach (string file in f1.fileList)
             {
-                string path = file.EndsWith(")") ? file.Substring(0, file.LastIndexOf(" (")) : file;
-                if (path.ToLower() == fullpath.ToLower())
+                if (unnumberedPath(file).ToLower() == fullpath.ToLower())
                 {
                     return file;
                 }
             }
             return null;
+        }
+
+        // A fileList entry without its " (n)"
+        private static string unnumberedPath(string file)
+        {
+            return file.EndsWith(")") ? file.Substring(0, file.LastIndexOf(" (")) : file;
         }
 
         public static string getUrlPath(string name, string ip, int type,Form1 f1)

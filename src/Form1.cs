@@ -30,8 +30,8 @@ namespace PSP_RSS
         public int fileTypesL;
         public int port = 8080;
         //The titles of the Music, Photos, Videos and All feeds, and their icons ("" for the default)
-        public string[] rSSTITLES = { "Music", "Photos", "Videos", "All" };
-        public string[] rSSTITLESIcon = { "", "", "", "" };
+        public string[] rssTitles = { "Music", "Photos", "Videos", "All" };
+        public string[] rssTitleIcons = { "", "", "", "" };
         public bool saveFiles = true;
         public bool clearWMA = false;
         public bool firstTimeshow = true;
@@ -219,15 +219,15 @@ namespace PSP_RSS
 
         private void feedBox_SelectedIndexChanged(object sender, EventArgs e)
         {
-            titleBox.Text = rSSTITLES[feedBox.SelectedIndex];
-            iconLabel.Text = rSSTITLESIcon[feedBox.SelectedIndex];
+            titleBox.Text = rssTitles[feedBox.SelectedIndex];
+            iconLabel.Text = rssTitleIcons[feedBox.SelectedIndex];
         }
 
         private void titleBox_TextChanged(object sender, EventArgs e)
         {
             if (feedBox.SelectedIndex >= 0)
             {
-                rSSTITLES[feedBox.SelectedIndex] = titleBox.Text;
+                rssTitles[feedBox.SelectedIndex] = titleBox.Text;
             }
         }
 
@@ -237,7 +237,7 @@ namespace PSP_RSS
             dialog.Filter = "Images (*.jpg;*.png;*.gif)|*.jpg;*.png;*.gif";
             if (feedBox.SelectedIndex >= 0 && dialog.ShowDialog() == DialogResult.OK)
             {
-                rSSTITLESIcon[feedBox.SelectedIndex] = dialog.FileName;
+                rssTitleIcons[feedBox.SelectedIndex] = dialog.FileName;
                 iconLabel.Text = dialog.FileName;
             }
         }

@@ -323,11 +323,11 @@ namespace PSP_RSS
              // against "True".
              sw.WriteLine("Settings");
              sw.WriteLine(f1.port);
-             foreach (string title in f1.rSSTITLES)
+             foreach (string title in f1.rssTitles)
              {
                  sw.WriteLine(title);
              }
-             foreach (string iconPath in f1.rSSTITLESIcon)
+             foreach (string iconPath in f1.rssTitleIcons)
              {
                  if (iconPath == "")//empty icon paths are stored as "Default"
                  {
@@ -437,16 +437,16 @@ namespace PSP_RSS
                         int portSave = int.Parse(sr.ReadLine());
                         f1.port = portSave;
                         f1.portUpDown.Value = portSave;
-                        for (int i = 0; i < f1.rSSTITLES.Length; i++)
+                        for (int i = 0; i < f1.rssTitles.Length; i++)
                         {
-                            f1.rSSTITLES[i] = sr.ReadLine();
+                            f1.rssTitles[i] = sr.ReadLine();
                         }
-                        for (int i = 0; i < f1.rSSTITLESIcon.Length; i++)
+                        for (int i = 0; i < f1.rssTitleIcons.Length; i++)
                         {
                             string icon = sr.ReadLine();
                             if (icon != "Default")
                             {
-                                f1.rSSTITLESIcon[i] = icon;
+                                f1.rssTitleIcons[i] = icon;
                             }
                         }
                         current = sr.ReadLine();

@@ -96,8 +96,8 @@ namespace PSP_RSS
                         entries.AddRange(f1.photoList.Items);
                         entries.AddRange(f1.videoList.Items);
                     }
-                    string icon = f1.rSSTITLESIcon[i] == "" ? null : Myfunc.getUrlPath(i.ToString(), ip, 4, f1);
-                    body = feed(f1, ip, f1.rSSTITLES[i], icon, entries, i);
+                    string icon = f1.rssTitleIcons[i] == "" ? null : Myfunc.getUrlPath(i.ToString(), ip, 4, f1);
+                    body = feed(f1, ip, f1.rssTitles[i], icon, entries, i);
                 }
                 else if (parts[1] == "LIST")
                 {
@@ -129,7 +129,7 @@ namespace PSP_RSS
                 }
                 else if (parts[1] == "ICON")
                 {
-                    file = f1.rSSTITLESIcon[int.Parse(parts[3])];
+                    file = f1.rssTitleIcons[int.Parse(parts[3])];
                     type = mimeType(f1, file);
                 }
                 else if (Array.IndexOf(feeds, parts[1]) >= 0)
@@ -173,7 +173,7 @@ namespace PSP_RSS
             StringBuilder html = new StringBuilder("<html><head><title>PSP_RSS</title></head><body>");
             for (int i = 0; i < feeds.Length; i++)
             {
-                html.Append("<a href=\"" + Myfunc.getUrlPath(feeds[i], ip, 5, f1) + "\">" + WebUtility.HtmlEncode(f1.rSSTITLES[i]) + "</a><br>");
+                html.Append("<a href=\"" + Myfunc.getUrlPath(feeds[i], ip, 5, f1) + "\">" + WebUtility.HtmlEncode(f1.rssTitles[i]) + "</a><br>");
             }
             foreach (string list in f1.playList.Items)
             {

@@ -119,8 +119,8 @@ namespace PSP_RSS.Tests
             Myfunc.addFolder(f1, music);
             f1.addAddedFile(makeFile(dir, "p.jpg"));
             f1.port = 9123;
-            f1.rSSTITLES[1] = "Pictures";
-            f1.rSSTITLESIcon[2] = Path.Combine(dir, "icon.png");
+            f1.rssTitles[1] = "Pictures";
+            f1.rssTitleIcons[2] = Path.Combine(dir, "icon.png");
             f1.clearBox.Checked = true;
             Myfunc.save(f1);
 
@@ -128,8 +128,8 @@ namespace PSP_RSS.Tests
             Myfunc.load(f2);
             Assert.Equal(9123, f2.port);
             Assert.Equal(9123, f2.portUpDown.Value);
-            Assert.Equal(new[] { "Music", "Pictures", "Videos", "All" }, f2.rSSTITLES);
-            Assert.Equal(new[] { "", "", Path.Combine(dir, "icon.png"), "" }, f2.rSSTITLESIcon);
+            Assert.Equal(new[] { "Music", "Pictures", "Videos", "All" }, f2.rssTitles);
+            Assert.Equal(new[] { "", "", Path.Combine(dir, "icon.png"), "" }, f2.rssTitleIcons);
             Assert.True(f2.saveBox.Checked);
             Assert.True(f2.clearWMA && f2.clearBox.Checked);
             Assert.False(f2.firstTimeshow);

@@ -108,7 +108,7 @@ namespace PSP_RSS.Tests
         public void aFeedIconIsServedAndThePortCanMove()
         {
             string icon = LibraryTests.makeFile(dir, "icon.png");
-            f1.rSSTITLESIcon[1] = icon;
+            f1.rssTitleIcons[1] = icon;
 
             string url = feedItems(host + "/XML/1/PHOTO", "image")[0].Element("url").Value;
             Assert.Equal(host + "/ICON/1/1", url);

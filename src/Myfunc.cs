@@ -124,10 +124,10 @@ namespace PSP_RSS
         /// "a.mp3 (2)" finds "C:\x\a.mp3 (2)" and returns "C:\x\a.mp3". Returns "ERROR" when
         /// nothing matches.
         /// </summary>
-        public static string getFullpath(Form1 sender, string shortName)
+        public static string getFullpath(Form1 f1, string shortName)
         {
             //Returns the fullpath/directory based location of a file, using the name (and ext) sent to it
-            object[] files = sender.fileList.ToArray();
+            object[] files = f1.fileList.ToArray();
             string checkfile;
             foreach (object _file in files)
             {
@@ -199,69 +199,69 @@ namespace PSP_RSS
 
 
             string urlpath;
-            string musicPhoto = "";
+            string typeName = "";
             if (type == 0)
             {
-                musicPhoto = "MUSIC";
+                typeName = "MUSIC";
             }
             else if (type == 1)
             {
-                musicPhoto = "PHOTO";
+                typeName = "PHOTO";
             }
             else if (type == 2)
             {
-                musicPhoto = "VIDEO";
+                typeName = "VIDEO";
             }
             else if (type == 3)
             {
-                musicPhoto = "ALL";
+                typeName = "ALL";
             }
             else if (type == 4)
             {
-                musicPhoto = "ICON";
+                typeName = "ICON";
             }
             else if (type == 5)
             {
-                musicPhoto = "XML";
+                typeName = "XML";
             }
             else if (type == 6)
             {
-                musicPhoto = "LIST";
+                typeName = "LIST";
             }
             else if (type == 7)
             {
-                musicPhoto = "WMA";
+                typeName = "WMA";
             }
-            if (musicPhoto != "ICON" && musicPhoto != "XML" && musicPhoto != "LIST" && musicPhoto != "WMA")
+            if (typeName != "ICON" && typeName != "XML" && typeName != "LIST" && typeName != "WMA")
             {
-                urlpath = "http://" + ip + "/" + musicPhoto + "/" + like + "/" + fileName(getFullpath(f1, name));
+                urlpath = "http://" + ip + "/" + typeName + "/" + like + "/" + fileName(getFullpath(f1, name));
             }
-            else if (musicPhoto == "XML")
+            else if (typeName == "XML")
             {
                if (chkLast == 0)
                {
                    chkLast = name.Length + 1;
                }
-                urlpath = "http://" + ip + "/" + musicPhoto + "/" + like + "/" + fileName(name.Substring(0, chkLast - 1));
+                urlpath = "http://" + ip + "/" + typeName + "/" + like + "/" + fileName(name.Substring(0, chkLast - 1));
 
             }
-            else if (musicPhoto == "LIST")
+            else if (typeName == "LIST")
             {
                 if (chkLast == 0)
                 {
                     chkLast = name.Length + 1;
                 }
-                urlpath = "http://" + ip + "/" + musicPhoto + "/" + like + "/" + name.Substring(chkLast - 4, 3) + "/" + fileName(name.Substring(0, chkLast - 1)).Replace(name.Substring(chkLast - 4, 3), "XML");
+                urlpath = "http://" + ip + "/" + typeName + "/" + like + "/" + name.Substring(chkLast - 4, 3) + "/" + fileName(name.Substring(0, chkLast - 1)).Replace(name.Substring(chkLast - 4, 3), "XML");
             }
-            else if (musicPhoto == "WMA")
+            else if (typeName == "WMA")
             {
                 // Points at the converted file. Example: "song.wma" is sent as song.mp3 under WMA.
                 String newpath = fileName(getFullpath(f1,name));
-                urlpath = "http://" + ip + "/" + musicPhoto + "/" + like + "/" + newpath.Substring(0,newpath.Length-3)+"mp3";
+                urlpath = "http://" + ip + "/" + typeName + "/" + like + "/" + newpath.Substring(0,newpath.Length-3)+"mp3";
             }
             else
             {
-                urlpath = "http://" + ip + "/" + musicPhoto + "/" + like + "/" + name;
+                urlpath = "http://" + ip + "/" + typeName + "/" + like + "/" + name;
             }
             // Only spaces and ampersands are rewritten, and every other character goes into the
             // address unchanged.
@@ -270,9 +270,9 @@ namespace PSP_RSS
         /// <summary>
         /// A name not in fileList yields "ROR", the end of "ERROR".
         /// </summary>
-        public static string getFileType(Form1 sender, string shortName)
+        public static string getFileType(Form1 f1, string shortName)
         {
-            string path = getFullpath(sender, shortName);
+            string path = getFullpath(f1, shortName);
             return path.Substring(path.Length - 3);
         }
 
@@ -532,8 +532,8 @@ namespace PSP_RSS
                     int nextIndex = 0;
                     while (!sr.EndOfStream)
                     {
-                        string telisnull = sr.ReadLine();
-                        if (telisnull.StartsWith("#EXTINF"))
+                        string line = sr.ReadLine();
+                        if (line.StartsWith("#EXTINF"))
                         {
                             nextIndex++;
                         }
@@ -544,8 +544,8 @@ namespace PSP_RSS
                     sr.ReadLine();
                     while (!sr.EndOfStream)
                     {
-                        string tel_isnull = sr.ReadLine();
-                        if (tel_isnull.StartsWith("#EXTINF"))
+                        string line = sr.ReadLine();
+                        if (line.StartsWith("#EXTINF"))
                         {
                             ret[nextIndex] = sr.ReadLine();
                             nextIndex++;
@@ -561,8 +561,8 @@ namespace PSP_RSS
                 int nextIndex = 0;
                 while (!sr.EndOfStream)
                 {
-                    string telisnull = sr.ReadLine();
-                    if (telisnull.Contains("<media src="))
+                    string line = sr.ReadLine();
+                    if (line.Contains("<media src="))
                     {
                         nextIndex++;
                     }
@@ -573,13 +573,13 @@ namespace PSP_RSS
                 sr.ReadLine();
                 while (!sr.EndOfStream)
                 {
-                    string tel_isnull = sr.ReadLine();
-                    if (tel_isnull.IndexOf("<media src=") > -1)
+                    string line = sr.ReadLine();
+                    if (line.IndexOf("<media src=") > -1)
                     {
                         // The +1 skips the opening quote, and the path runs to the next double
                         // quote. Example: <media src="..\a.wma"/> gives ..\a.wma.
-                        int start = tel_isnull.IndexOf("<media src=") + "<media src=".Length+1;
-                        ret[nextIndex] = tel_isnull;
+                        int start = line.IndexOf("<media src=") + "<media src=".Length+1;
+                        ret[nextIndex] = line;
                         ret[nextIndex] = ret[nextIndex].Substring(start);
                         ret[nextIndex] = ret[nextIndex].Substring(0,ret[nextIndex].IndexOf("\""));
                         nextIndex++;
@@ -603,10 +603,10 @@ namespace PSP_RSS
                         trackIndex = 0;
                         while (!sr.EndOfStream)
                         {
-                            string tel_isnull = sr.ReadLine();
-                            if (tel_isnull.StartsWith("#"))
+                            string line = sr.ReadLine();
+                            if (line.StartsWith("#"))
                             {
-                                ret[trackIndex] = tel_isnull.Substring(1);
+                                ret[trackIndex] = line.Substring(1);
                                 trackIndex++;
 
                             }

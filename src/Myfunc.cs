@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.IO;
 using System.Runtime.CompilerServices;
-using Shell32;
 
 namespace PSP_RSS
 {
@@ -61,7 +60,7 @@ namespace PSP_RSS
             //hackish code to make sure we don't have the same files twice
             int like = 1;
             //loops through each file to check for extra files and to make sure we don't have the exact file being added already
-            object[] files = f1.fileList.ToArray();
+            string[] files = f1.fileList.ToArray();
             string addpath = fullpath;
             string filepath = shortpath;
             // A different path with the same file name gets " (n)" on both its shown name and its
@@ -70,7 +69,7 @@ namespace PSP_RSS
             // "D:\a.mp3" stores "D:\a.mp3 (3)" and shows "a.mp3 (3)".
             for (int j = 0; j < files.Length; j++)
             {
-                string file = (string)files[j];
+                string file = files[j];
                 if (unnumberedPath(file) == fullpath)
                 {
                     //we really don't need to add the same file twice
@@ -127,11 +126,11 @@ namespace PSP_RSS
         public static string getFullpath(Form1 f1, string shortName)
         {
             //Returns the fullpath/directory based location of a file, using the name (and ext) sent to it
-            object[] files = f1.fileList.ToArray();
+            string[] files = f1.fileList.ToArray();
             string checkfile;
-            foreach (object _file in files)
+            foreach (string file in files)
             {
-                checkfile = (string)_file;
+                checkfile = file;
                 if (fileName(checkfile) == shortName)
                 {
                     if (checkfile.EndsWith(")"))
